@@ -7,8 +7,8 @@ using UnityEngine;
 public class GameDef {
 	static public string saveDataKey	= "ugd";
 
-	static public string cryptKy	= "YOUR_CRYPT_KEY";
-	static public string cryptIV	= "YOUR_CRYPT_IV";
+	static public string cryptKy	= "k7Qm2VxR9tLp4WzN8cJf3HsD6yBa1GeU";
+	static public string cryptIV	= "Zr5Tn0Pw8KqX3mEv7LcY2hJs9FdA4bWg";
 
 	static public string STORE_URL = "https://play.google.com/store/apps/details?id=com.ExampleStudio.ToiletPaperTrip";
 	static public string ADMOB_RECT_UNIT_ID   = "YOUR_ADMOB_RECT_UNIT_ID";

@@ -3292,7 +3292,7 @@ public class StageMain : MonoBehaviour {
 		if (bExist){
 			string shareText = string.Empty;
 			string shareUrl = GameDef.STORE_URL;
-			if (LocalizeSettings.GetInstance().CurrentLanguage == LocalizeSettings.Language.Japanese) {
+			if (LocalizeSettings.GetInstance().CurrentLanguage == Language.JP) {
 				shareText = "「トイレットペーパートリップ」 現在の紙の長さ" + refUgd.playerData.paperLength + "m  #猫 #アプリ ";
 			} else {
 				shareText = "\"Toilet Paper Trip\" Current paper length " + refUgd.playerData.paperLength + "m  #cat #apps ";

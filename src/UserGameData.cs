@@ -99,7 +99,7 @@ public class UserGameData
 		// 訪問地データ
 		locations = new LocationData[1];
 		locations[0] = new LocationData();
-		locations[0].id = (int)GameDef.LocationID.Ryokan;
+		locations[0].id = (int)GameDef.TripID.Kumamotojyou;
 		locations[0].count = 0;
 
 		// アイテムデータ
@@ -108,7 +108,7 @@ public class UserGameData
 		// フレンドデータ
 		friends = new FriendData[1];
 		friends[0] = new FriendData();
-		friends[0].id = (int)GameDef.CatID.Ryokan;
+		friends[0].id = (int)GameDef.CatID.Mike;
 
 		// ストックボーナスデータ
 		stockBonus = new byte[0];
@@ -219,7 +219,7 @@ public class UserGameDataHelper
 		{ GameDef.AchievementID.NezumiLv1, GameDef.AchievementID.NezumiLv2, GameDef.AchievementID.NezumiLv3, GameDef.AchievementID.NezumiLv4, GameDef.AchievementID.NezumiLv5, GameDef.AchievementID.NezumiLv6, GameDef.AchievementID.NezumiLv7, GameDef.AchievementID.NezumiLv8 },
 		{ GameDef.AchievementID.KotoriLv1, GameDef.AchievementID.KotoriLv2, GameDef.AchievementID.KotoriLv3, GameDef.AchievementID.KotoriLv4, GameDef.AchievementID.KotoriLv5, GameDef.AchievementID.KotoriLv6, GameDef.AchievementID.KotoriLv7, GameDef.AchievementID.KotoriLv8 },
 		{ GameDef.AchievementID.MaguroLv1, GameDef.AchievementID.MaguroLv2, GameDef.AchievementID.MaguroLv3, GameDef.AchievementID.MaguroLv4, GameDef.AchievementID.MaguroLv5, GameDef.AchievementID.MaguroLv6, GameDef.AchievementID.MaguroLv7, GameDef.AchievementID.MaguroLv8 },
-		{ GameDef.AchievementID.ShakeLv1, GameDef.AchievementID.ShakeLv2, GameDef.AchievementID.ShakeLv3, GameDef.AchievementID.ShakeLv4, GameDef.AchievementID.ShakeLv5, GameDef.AchievementID.ShakeLv6, GameDef.AchievementID.ShakeLv7, GameDef.AchievementID.ShakeLv7 },
+		{ GameDef.AchievementID.ShakeLv1, GameDef.AchievementID.ShakeLv2, GameDef.AchievementID.ShakeLv3, GameDef.AchievementID.ShakeLv4, GameDef.AchievementID.ShakeLv5, GameDef.AchievementID.ShakeLv6, GameDef.AchievementID.ShakeLv7, GameDef.AchievementID.ShakeLv8 },
 		{ GameDef.AchievementID.AjiLv1, GameDef.AchievementID.AjiLv2, GameDef.AchievementID.AjiLv3, GameDef.AchievementID.AjiLv4, GameDef.AchievementID.AjiLv5, GameDef.AchievementID.AjiLv6, GameDef.AchievementID.AjiLv7, GameDef.AchievementID.AjiLv8 },
 		{ GameDef.AchievementID.IwashiLv1, GameDef.AchievementID.IwashiLv2, GameDef.AchievementID.IwashiLv3, GameDef.AchievementID.IwashiLv4, GameDef.AchievementID.IwashiLv5, GameDef.AchievementID.IwashiLv6, GameDef.AchievementID.IwashiLv7, GameDef.AchievementID.IwashiLv8 },
 	};
