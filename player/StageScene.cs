@@ -14,11 +14,14 @@ public static partial class Scenes
         return Many(GameDef.CAT_TYPE_NUM, i => new RuntimeAnimatorController { name = prefix + (GameDef.CatID)(i + 1) });
     }
 
-    static DObjLevelSelector Levels(string name, Transform parent)
+    /// <summary>One object per item level; in a menu (ui) each shows a picture of that level.</summary>
+    static DObjLevelSelector Levels(string name, Transform parent, bool ui = false)
     {
-        GameObject go = Go(name, parent);
+        GameObject go = Go(name, parent, ui);
         DObjLevelSelector selector = Add<DObjLevelSelector>(go);
-        selector.levelGos = Many(GameDef.ITEM_LEVEL_MAX, i => Go(name + "Lv" + (i + 1), go.transform));
+        selector.levelGos = Many(GameDef.ITEM_LEVEL_MAX, i => ui
+            ? Picture(name + "Lv" + (i + 1), go.transform, Sprite("level" + (i + 1))).gameObject
+            : Go(name + "Lv" + (i + 1), go.transform));
         return selector;
     }
 
@@ -241,7 +244,7 @@ public static partial class Scenes
         trip.eventCatAnimator2 = tripCats[2];
         trip.eventCatAnimControlers = Controllers("event");
         trip.tripBGMs = Many(9, i => Clip("trip" + (GameDef.TripBGMID)i));
-        trip.mainBgmSource = stage.mainBGMSource;
+        trip.mainBgmSource = Sound("TripBGM", tripRoot);
         trip.touchImageGo = Picture("TripTouch", tripRoot, Sprite("touch")).gameObject;
         trip.messageGo = Ui("TripMessage", tripRoot);
         trip.messageText = Label("TripMessageText", trip.messageGo.transform);
@@ -278,11 +281,13 @@ public static partial class Scenes
         Add<Image>(eventAd);
         stage.eventAdControl = Add<EventAdControl>(eventAd);
         stage.eventAdControl.touchImageGo = Picture("EventAdTouch", eventAd.transform, Sprite("touch")).gameObject;
+        stage.eventAdControl.touchImageGo.SetActive(false);
         GameObject rewardAd = Ui("RewardAd", hud);
         Add<Image>(rewardAd);
         stage.rewardAdControl = Add<RewardAdControl>(rewardAd);
         stage.rewardAdControl.stageMain = stage;
         stage.rewardAdControl.touchImageGo = Picture("RewardAdTouch", rewardAd.transform, Sprite("touch")).gameObject;
+        stage.rewardAdControl.touchImageGo.SetActive(false);
 
         GameObject helpGo = Ui("Help", hud);
         HelpControl help = stage.helpControl = Add<HelpControl>(helpGo);
@@ -388,7 +393,7 @@ public static partial class Scenes
         m.listArea = Picture("ItemListArea", go.transform);
         m.pageRootGo = Pager("Item", go.transform, m.OnClickPageDown, m.OnClickPageUp, out m.pageLeftButton, out m.pageRightButton, out m.pageText);
         Transform view = Ui("ItemLevelView", go.transform).transform;
-        m.dObjLevelSelectores = Many(GameDef.itemNameKey.Length, i => Levels("ItemLevel_" + ItemKey(i), view));
+        m.dObjLevelSelectores = Many(GameDef.itemNameKey.Length, i => Levels("ItemLevel_" + ItemKey(i), view, true));
         m.itemSprs = Many(GameDef.itemNameKey.Length, i => Sprite("item_" + ItemKey(i)));
         Press("ItemMenuButton", go.transform, m.OnClickMenu);
         Press("ItemHomeButton", go.transform, m.OnClickHome);

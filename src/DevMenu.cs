@@ -110,6 +110,7 @@ public class DevMenu : MonoBehaviour {
             PlayerPrefs.DeleteKey(GameDef.saveDataKey);
             PlayerPrefs.Save();
             SystemCommon.GetInstance().ClearUserGameData();
+            catStr = SystemCommon.GetInstance().userGameData.playerData.myCatId.ToString();
             print("save data cleared.");
         }
 

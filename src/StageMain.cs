@@ -2261,9 +2261,9 @@ public class StageMain : MonoBehaviour {
 	private ItemImageObj ItemImageObjEntry(Lottery.LotInfo lotInfo, int num)
 	{
 		int itemImageId = 0;
-		if (lotInfo.presentId != GameDef.PresentID.None) {
+		if (lotInfo.presentId > GameDef.PresentID.NonBox) {
 			// Image IDs: present boxes occupy 0-2 (presentId - 1), and items follow from 3 (itemId
-			// + 2), matching the ItemImageID order.
+			// + 2), matching the ItemImageID order. A NonBox present shows its item.
 			itemImageId = (int)lotInfo.presentId - 1;
 		} else {
 			itemImageId = 3 + (int)lotInfo.itemId - 1;

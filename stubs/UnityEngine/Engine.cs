@@ -425,15 +425,12 @@ namespace UnityEngine
                     Send(mb, "Update");
             RunRoutines(false);
 
-            guiDrawn = new List<string>();
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-                {
-                    guiLabel = null;
-                    Send(mb, "OnGUI");
-                }
-            guiLast = guiDrawn;
+            // As IMGUI does, a frame with a click or typing has an event pass before the repaint pass.
+            if (guiClick != null || guiTyped.Count > 0)
+                RunGui();
             guiClick = null;
+            RunGui();
+            guiLast = guiDrawn;
 
             RunRoutines(true);
             while (destroyQueue.Count > 0)
@@ -443,6 +440,17 @@ namespace UnityEngine
                 foreach (Object o in queued)
                     DestroyNow(o);
             }
+        }
+
+        static void RunGui()
+        {
+            guiDrawn = new List<string>();
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
+                {
+                    guiLabel = null;
+                    Send(mb, "OnGUI");
+                }
         }
 
         /// <summary>Destroys what DontDestroyOnLoad did not keep, then builds the scene and wakes its active objects.</summary>

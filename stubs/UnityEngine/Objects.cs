@@ -70,6 +70,13 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
+
+        /// <summary>The first active object with this name, as in Unity (the host and tests look objects up with it).</summary>
+        public static GameObject Find(string name)
+        {
+            return Engine.objects.Find(go => go.name == name && go.activeInHierarchy);
+        }
+
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
