@@ -580,19 +580,19 @@ namespace UnityEngine
         /// </summary>
         public static string Click(string name)
         {
-            Selectable control = (Selectable)Pick<Button>(name, out string whyButton) ?? Pick<Toggle>(name, out string whyToggle);
-            string refusal = whyButton;
-            if (control == null && Engine.guiLast.Contains("gui button: " + name))
+            Selectable control = Pick<Button>(name, out string refusal);
+            if (control == null)
             {
-                Engine.guiClick = name;
-                Engine.Step();
-                return null;
+                control = Pick<Toggle>(name, out string toggleRefusal);
+                refusal = refusal ?? toggleRefusal;
             }
             if (control == null)
             {
-                Pick<Toggle>(name, out whyToggle);
-                refusal = refusal ?? whyToggle;
-                return refusal ?? "error: nothing to click is named " + name;
+                if (!Engine.guiLast.Contains("gui button: " + name))
+                    return refusal ?? "error: nothing to click is named " + name;
+                Engine.guiClick = name;
+                Engine.Step();
+                return null;
             }
             Engine.pendingInput = () =>
             {

@@ -93,6 +93,9 @@ public class StageTests
             Assert.Contains(name + " +" + item.count, Session.Text("InfoText"));
             Assert.Contains("Your first " + name + "!", Session.Text("InfoText"));
             Assert.True(Helper.locations.ContainsKey((int)GameDef.TripID.BieiFlowerGarden));
+
+            // Long enough for small presents to fall too, some as a box and some as the item itself.
+            Assert.True(Session.PullUntil(() => Helper.items.Values.Sum(i => i.count) >= 60, 3000));
         }
     }
 
