@@ -190,11 +190,10 @@ public static partial class Scenes
         fireworks.hanabiBombPrefab = Go("HanabiBomb", prefabs);
         foreach (GameObject shell in new[] { fireworks.hanabiFirePrefab, fireworks.hanabiBombPrefab })
         {
-            Add<ParticleSystem>(shell);
+            Add<ParticleSystem>(shell).lifetimeGradient = new Gradient();
             Add<ParticleSystemRenderer>(shell);
             Billboarded(shell, camGo);
         }
-        fireworks.hanabiBombPrefab.GetComponent<ParticleSystem>().lifetimeGradient = new Gradient();
         fireworks.constrant = effectPoint;
         fireworks.toiletControl = toilet;
         fireworks.cameraGo = camGo;

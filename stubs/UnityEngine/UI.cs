@@ -98,10 +98,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
     }
 
-    public class RawImage : Graphic
-    {
-        public Texture texture { get; set; }
-    }
+    public class RawImage : Graphic { }
 
     public class Text : Graphic
     {

@@ -125,30 +125,30 @@ public class StageRuleTests
         Assert.Equal((byte)Lottery.BonusID.BIG, save.stockBonus[0]);
     }
 
+    static void ComeBack(Session s, int hoursSincePull, int hoursSinceResume)
+    {
+        s.Prepare(u =>
+        {
+            u.playerData.tutorial = -1;
+            u.playerData.latestPullDateBin = DateTime.Now.AddHours(-hoursSincePull).ToBinary();
+            u.playerData.latestResumeDateBin = DateTime.Now.AddHours(-hoursSinceResume).ToBinary();
+        });
+        s.EnterStage();
+    }
+
     [Fact]
     public void OfflinePaperIsCappedAtFifteenHoursAndNotPaidTwice()
     {
         using (Session s = new Session())
         {
-            s.Prepare(u =>
-            {
-                u.playerData.tutorial = -1;
-                u.playerData.latestPullDateBin = DateTime.Now.AddHours(-20).ToBinary();
-                u.playerData.latestResumeDateBin = DateTime.Now.AddHours(-19).ToBinary();
-            });
-            s.EnterStage();
+            ComeBack(s, 20, 19);
             // 15 hours at a tenth of a metre a second times level 1's speed 0.4.
             Assert.Equal("+2160m", Session.Text("ResumeSinglePaperText") ?? Session.Text("ResumeDoublePaperText"));
         }
         using (Session s = new Session())
         {
-            s.Prepare(u =>
-            {
-                u.playerData.tutorial = -1;
-                u.playerData.latestPullDateBin = DateTime.Now.AddHours(-20).ToBinary();
-                u.playerData.latestResumeDateBin = DateTime.Now.AddHours(-1).ToBinary();
-            });
-            s.EnterStage();
+            // The capped window ended 5 hours ago, before the last resume: nothing is left to pay.
+            ComeBack(s, 20, 1);
             Assert.Null(Session.Text("ResumeTitleText"));
             Assert.True(Session.Save.playerData.paperLength < 10);
         }

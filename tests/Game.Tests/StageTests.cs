@@ -175,18 +175,24 @@ public class StageTests
         }
     }
 
+    /// <summary>The developer screen moves the last pull back, then opens the stage.</summary>
+    static void BackAfter(Session s, string pastButton)
+    {
+        s.Prepare(u => u.playerData.tutorial = -1);
+        s.Start("devmenu", 1f);
+        s.Click("Player Menu");
+        s.Click(pastButton);
+        s.Click("Top Menu");
+        s.Click("Go to STAGE");
+        Host.Run(2f);
+    }
+
     [Fact]
     public void WelcomeBackGrantsOfflinePaperAndALongAbsenceFindsTheCatAsleep()
     {
         using (Session s = new Session())
         {
-            s.Prepare(u => u.playerData.tutorial = -1);
-            s.Start("devmenu", 1f);
-            s.Click("Player Menu");
-            s.Click("Past RESUME_MIN");
-            s.Click("Top Menu");
-            s.Click("Go to STAGE");
-            Host.Run(2f);
+            BackAfter(s, "Past RESUME_MIN");
             Assert.Equal("Welcome back", Session.Text("ResumeTitleText"));
             Assert.Equal("+24m", Session.Text("ResumeSinglePaperText"));
             s.Click("ResumeBackButton");
@@ -195,13 +201,7 @@ public class StageTests
         }
         using (Session s = new Session())
         {
-            s.Prepare(u => u.playerData.tutorial = -1);
-            s.Start("devmenu", 1f);
-            s.Click("Player Menu");
-            s.Click("Past 15 hour");
-            s.Click("Top Menu");
-            s.Click("Go to STAGE");
-            Host.Run(2f);
+            BackAfter(s, "Past 15 hour");
             Assert.NotNull(Session.Text("ResumeTitleText"));
             Assert.False(Active("MainCatDisp"));
             int state = GameObject.Find("EventCat").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash;
