@@ -25,7 +25,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static int deferDepth;
         internal static int frame;
-        internal static long yieldTick;
         internal static double time, unscaledTime;
         internal static float deltaTime, timeScale = 1f;
         internal static Touch[] touches = new Touch[0];
@@ -342,14 +341,13 @@ namespace UnityEngine
                 object y = co.routine.Current;
                 co.wait = y;
                 co.yieldFrame = frame;
-                co.tick = ++yieldTick;
                 if (y is WaitForSeconds ws)
                     co.until = time + ws.seconds;
                 else if (y is WaitForSecondsRealtime wr)
                     co.until = unscaledTime + wr.seconds;
-                else if (y is WaitUntil wu && wu.predicate())
+                else if (y is WaitUntil wu && Check(wu.predicate, true))
                     continue;
-                else if (y is WaitWhile ww && !ww.predicate())
+                else if (y is WaitWhile ww && Check(ww.predicate, false))
                     continue;
                 return;
             }
@@ -357,12 +355,12 @@ namespace UnityEngine
 
         static void RunRoutines(bool endOfFrame)
         {
-            long startTick = yieldTick;
             foreach (Coroutine co in routines.ToArray())
             {
                 if (co.done || (endOfFrame != co.wait is WaitForEndOfFrame))
                     continue;
-                if (endOfFrame ? co.tick > startTick : co.yieldFrame >= frame)
+                // Waiting for the end of frame resumes this frame; anything else waits at least a frame.
+                if (!endOfFrame && co.yieldFrame >= frame)
                     continue;
                 const double eps = 1e-5;
                 bool ready;
@@ -461,16 +459,21 @@ namespace UnityEngine
                 Console.WriteLine("Scene '" + name + "' is missing: no builder is registered for it.");
                 return false;
             }
-            foreach (GameObject go in objects.ToArray())
-                if (go.transform.parentTransform == null && !go.keepOnLoad)
+            foreach (GameObject go in Roots())
+                if (!go.keepOnLoad)
                     DestroyNow(go);
             deferDepth++;
             try { build(); }
             finally { deferDepth--; }
-            foreach (GameObject go in objects.ToArray())
-                if (go.transform.parentTransform == null && go.activeInHierarchy)
+            foreach (GameObject go in Roots())
+                if (go.activeInHierarchy)
                     Wake(go);
             return true;
+        }
+
+        internal static GameObject[] Roots()
+        {
+            return objects.Where(go => go.transform.parentTransform == null).ToArray();
         }
     }
 
@@ -647,7 +650,7 @@ namespace UnityEngine
         public static List<string> Show()
         {
             List<string> lines = new List<string>();
-            foreach (GameObject go in Engine.objects.Where(o => o.transform.parentTransform == null).ToArray())
+            foreach (GameObject go in Engine.Roots())
                 ShowTree(go, lines);
             lines.AddRange(Engine.guiLast);
             return lines;
@@ -696,9 +699,8 @@ namespace UnityEngine
         /// <summary>Destroys every object and resets time, input, scenes and saved-prefs caching (for tests).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in Engine.objects.ToArray())
-                if (go.transform.parentTransform == null)
-                    Engine.DestroyNow(go);
+            foreach (GameObject go in Engine.Roots())
+                Engine.DestroyNow(go);
             Engine.objects.Clear();
             Engine.behaviours.Clear();
             Engine.routines.Clear();

@@ -148,7 +148,6 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal object wait;
         internal int yieldFrame;
-        internal long tick;
         internal double until;
         internal bool done;
     }
