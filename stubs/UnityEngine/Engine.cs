@@ -23,6 +23,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> routines = new List<Coroutine>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        internal static readonly List<Audio.AudioMixer> mixers = new List<Audio.AudioMixer>();
         internal static int deferDepth;
         internal static int frame;
         internal static double time, unscaledTime;
@@ -646,12 +647,17 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// <summary>What is on screen: shown texts, images, controls, the IMGUI of the last frame and the music playing.</summary>
+        /// <summary>What is on screen: shown texts, images, controls, cameras, the music playing, the mixer levels set and the IMGUI of the last frame.</summary>
         public static List<string> Show()
         {
             List<string> lines = new List<string>();
             foreach (GameObject go in Engine.Roots())
                 ShowTree(go, lines);
+            foreach (Audio.AudioMixer mixer in Engine.mixers)
+                foreach (KeyValuePair<string, float> level in mixer.values)
+                    lines.Add(string.Format(CultureInfo.InvariantCulture, "mixer {0}: {1} {2:0.00} dB", mixer.name, level.Key, level.Value));
+            if (AudioListener.volume != 1f)
+                lines.Add("listener volume " + AudioListener.volume.ToString(CultureInfo.InvariantCulture));
             lines.AddRange(Engine.guiLast);
             return lines;
         }
@@ -683,6 +689,10 @@ namespace UnityEngine
                     case Slider sl:
                         lines.Add(string.Format(CultureInfo.InvariantCulture, "slider {0}: {1} ({2}..{3}){4}", go.name, sl.value, sl.minValue, sl.maxValue, off));
                         break;
+                    case Camera cam when cam.enabled:
+                        Vector3 p = go.transform.position;
+                        lines.Add(string.Format(CultureInfo.InvariantCulture, "camera {0}: position ({1:0.00}, {2:0.00}, {3:0.00})", go.name, p.x, p.y, p.z));
+                        break;
                     case AudioSource a:
                         if (a.isPlaying && a.clip != null)
                             lines.Add(string.Format(CultureInfo.InvariantCulture, "audio {0}: {1} volume {2:0.00}", go.name, a.clip.name, a.volume));
@@ -706,6 +716,7 @@ namespace UnityEngine
             Engine.routines.Clear();
             Engine.destroyQueue.Clear();
             Engine.scenes.Clear();
+            Engine.mixers.Clear();
             Engine.frame = 0;
             Engine.time = Engine.unscaledTime = 0;
             Engine.deltaTime = 0;

@@ -206,10 +206,12 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        internal readonly Dictionary<string, float> values = new Dictionary<string, float>();
 
         public bool SetFloat(string name, float value)
         {
+            if (!Engine.mixers.Contains(this))
+                Engine.mixers.Add(this);
             values[name] = value;
             return true;
         }
