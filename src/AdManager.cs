@@ -93,10 +93,11 @@ public class AdManager : MonoBehaviour {
 	// スマートアドでのアド高さを返す (ゲーム画面座標系)
 	public float GetSmartBannerGameScreenHeight() {
 		float dpi = Screen.dpi;
+		float screenHeightDp = Screen.height * 160 / dpi;
 		int heightDp = 90;
-		if (dpi <= 400) {
+		if (screenHeightDp <= 400) {
 			heightDp = 32;
-		}else if (dpi <= 720) {
+		}else if (screenHeightDp <= 720) {
 			heightDp = 50;
 		}
 		float heightPx = dpi * heightDp / 160;

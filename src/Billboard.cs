@@ -32,7 +32,7 @@ public class Billboard : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (cameraGo == null && !bbDisable)
+		if (cameraGo == null)
 			return;
 
 		if(!bbDisable) {

@@ -90,7 +90,7 @@ public class CryptAES {
 		csDecrypt.Read(fromEncrypt, 0, fromEncrypt.Length);
 
 		//復号化したbyte型配列を文字列に変換して返す
-		return System.Text.Encoding.UTF8.GetString(fromEncrypt);
+		return System.Text.Encoding.UTF8.GetString(fromEncrypt).TrimEnd('\0');
 	}
 
 	#endregion

@@ -126,7 +126,7 @@ public class DevMenu : MonoBehaviour {
         // Only ids 1 to 10 are accepted, matching the ten skins FriendControl can show; a value
         // equal to the current cat does nothing, so the field is checked every frame without
         // rewriting data.
-        if (int.TryParse(catStr, out num) && num >= 1 && num <= 10 && num != ugd.playerData.myCatId )
+        if (int.TryParse(catStr, out num) && num >= 1 && num <= 10 && ugd != null && num != ugd.playerData.myCatId )
         {
             // The chosen cat is added as a friend before becoming the player's cat, so the
             // player's own cat is always in the friend list.

@@ -103,9 +103,8 @@ public class InformMouse : MonoBehaviour {
 			// A mouse leaves once more than four games have passed since it entered.
 			if(m.entryGame + 4 < ugd.playerData.gameCounter) {
 				if(m.go.transform.localPosition.x <= RELEASE_X) {
-					// The step is per frame rather than per second: from full alpha one frame
-					// takes it below zero.
-					m.col.a -= FADE_DURATION * 4.0f;
+					// Fades out over FADE_DURATION seconds.
+					m.col.a -= Time.deltaTime / FADE_DURATION;
 					if(m.col.a <= 0) {
 						releaseMouseCount++;
 					}
@@ -136,8 +135,8 @@ public class InformMouse : MonoBehaviour {
 					v.x			-= SPEED * Time.deltaTime;
 					m.go.transform.localPosition = v;
 				}
-				// Fades in fully within one frame from zero, because the step is 2.0.
-				m.col.a += FADE_DURATION * 4.0f;
+				// Fades in over FADE_DURATION seconds.
+				m.col.a += Time.deltaTime / FADE_DURATION;
 				if(m.col.a > 1.0f) { m.col.a = 1.0f; }
 				m.bb.SetColor(m.col);
 				++stopCount;

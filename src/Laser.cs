@@ -210,7 +210,9 @@ public class Laser : MonoBehaviour {
 		posrec.pos = newPos;
 		posrec.col = newColor;
 		posrec.time = Time.time;
-		posHistory.Add(posrec);
+		if (posHistory.Count == 0 || Time.time - posHistory[posHistory.Count - 1].time >= POS_SAMPLE_INTERVAL) {
+			posHistory.Add(posrec);
+		}
 
 		laserSourceRe.color = newColor;
 
@@ -254,7 +256,7 @@ public class Laser : MonoBehaviour {
 
 		// Only one sample is dropped per frame. This keeps the oldest sample at or just before the
 		// tail time, so the Lerp above stays between two real samples.
-		if ((Time.time - posHistory[0].time) > SAMPLE_DURATION) {
+		if (posHistory.Count >= 2 && posHistory[1].time <= laserTime) {
 			posHistory.RemoveAt(0);
 		}
 
@@ -310,7 +312,7 @@ public class Laser : MonoBehaviour {
 		entryPos.x = Random.Range(FISH_X_MIN, FISH_X_MAX);
 		entryPos.y = Random.Range(FISH_Y_MIN, FISH_Y_MAX);
 		entryPos.z = Random.Range(FISH_Z_MIN, FISH_Z_MAX);
-		laserFishObj.re.transform.position = entryPos;
+		laserFishObj.re.transform.position = constrant.position + entryPos;
 
 		float scale = Random.Range(FISH_SCALE_MIN, FISH_SCALE_MAX);
 		laserFishObj.re.transform.localScale = new Vector3(scale, scale, scale);

@@ -438,7 +438,7 @@ public class StageMain : MonoBehaviour {
 		StartCoroutine(MainFlow());
 	}
 
-	void OnAllpicationFocus(bool hasFocus)
+	void OnApplicationFocus(bool hasFocus)
 	{
 		bAppPaused = !hasFocus;
         if (bAppPaused)
@@ -1102,6 +1102,7 @@ public class StageMain : MonoBehaviour {
 		if (effectOffsetSec <= 0.0) {
 			return;
 		}
+		offsetSec = System.Math.Min(offsetSec, effectOffsetSec);
 
 		UserGameDataHelper ugdh = SystemCommon.GetInstance().ugdHelper;
 
@@ -1109,7 +1110,7 @@ public class StageMain : MonoBehaviour {
 		
 		float friendPaperSpeed = GameHelper.GetFriendPaperSpeed(ugdh.friends.Count);	//	友だち効果
 		
-		// Offline earnings use a tenth of the capped absence in seconds times the level's top
+		// Offline earnings use a tenth of the unpaid capped absence in seconds times the level's top
 		// speed. Example: 3 hours gives 10800 * 0.1 = 1080, so a speedMax of 2 adds 2160; the
 		// friend speed is then added on top to give lotLength.
 		int plusLength = (int)((offsetSec * 0.1f) * (double)plLvInfo.speedMax);
@@ -1126,8 +1127,8 @@ public class StageMain : MonoBehaviour {
 
 		GameDef.ItemID	autoGetItemId = GameDef.ItemID.None;
 		int				autoGetItemNum = 0;
-		// Leaving items and the welcome-back popup both require at least 600 seconds of capped
-		// absence.
+		// Leaving items and the welcome-back popup both require at least 600 seconds of unpaid
+		// capped absence.
 		if (offsetSec >= 600.0) {
 			autoGetItemId = SystemCommon.GetInstance().lottery.GetLeavingItem(plusLength, out autoGetItemNum);
 			if (autoGetItemNum > 0) {
@@ -2028,7 +2029,7 @@ public class StageMain : MonoBehaviour {
 				float hanpanTime = diffTime - zenpanTime;
 				// Time left over after the return finishes is spent coasting from 0 under braking,
 				// so no frame time is lost.
-				pullDownPos = Mathf.Min(hanpanTime * (pullDownSpeed - 0.5f * PULLDOWN_BRAKE * hanpanTime), NIKUKYU_RETURN_POS);
+				pullDownPos = Mathf.Min(Mathf.Max(hanpanTime * (pullDownSpeed - 0.5f * PULLDOWN_BRAKE * hanpanTime), 0f), NIKUKYU_RETURN_POS);
 				pullDownSpeed = Mathf.Max(pullDownSpeed - (PULLDOWN_BRAKE * hanpanTime), 0f);
 				// Each completed stroke swaps hands. upPercentage below adds 0.5 for the other
 				// hand, so the cat's arm animation alternates.
@@ -2077,9 +2078,9 @@ public class StageMain : MonoBehaviour {
 		}
 
 		if (Time.time - pulldownAveSpeedStartTime >= PULLDOWN_AVE_SAMP_DURATION) {
-			// If no frames were counted in the window, this divides by zero. The result then goes
-			// into the five-entry rolling list.
-			float aveSpeed = (pulldownAveSpeed / (float)pulldownAveCount);
+			// If no frames were counted in the window, the average is 0. The result then goes into
+			// the five-entry rolling list.
+			float aveSpeed = (pulldownAveCount > 0 ? pulldownAveSpeed / (float)pulldownAveCount : 0f);
 			// The rolling list keeps the last five one-second averages, which is about five
 			// seconds of history for the excite check.
 			if (pulldownAveList.Count >= 5) {

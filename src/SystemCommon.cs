@@ -104,7 +104,7 @@ public class SystemCommon : MonoBehaviour {
         if (pauseStatus == true) {
             // Saving is skipped until InitProc has created the save data.
             if (userGameData != null) {
-                lottery.WritebackToUserGameData();
+                lottery?.WritebackToUserGameData();
                 ugdHelper.Writeback(userGameData);
                 userGameData.Save();
             }
@@ -113,7 +113,7 @@ public class SystemCommon : MonoBehaviour {
 
     void OnApplicationQuit() {
         if (userGameData != null) {
-            lottery.WritebackToUserGameData();
+            lottery?.WritebackToUserGameData();
             ugdHelper.Writeback(userGameData);
             userGameData.Save();
         }

@@ -27,8 +27,8 @@ public class Trip {
 
     /// <summary>
     /// Entries are sorted by rising achievement count, from 0 for the first destination to 145 for
-    /// the last; the spacing is 5 up to 60 and mostly 10 after. CatID.None means the destination
-    /// has no companion cat.
+    /// the last; the second needs 10, then the spacing is 5 up to 60 and mostly 10 after.
+    /// CatID.None means the destination has no companion cat.
     /// </summary>
     public static TripInfo[] tripInfos = new TripInfo[] {
         new TripInfo(GameDef.TripID.Kumamotojyou,       "komamotojyo",          0,      GameDef.CatID.Kuro,         GameDef.TripBGMID.Takenoko),

@@ -235,6 +235,7 @@ public class TripControl : MonoBehaviour
 					yield return null;
 				}
 				catBB1.SetColor( catColorA );
+				catBB2.SetColor( catColorB );
 
 				// ２秒待つ
 				yield return new WaitForSeconds( 2.0f );

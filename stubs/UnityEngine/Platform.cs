@@ -131,10 +131,10 @@ namespace UnityEngine
     {
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
 
-        /// <summary>Fields missing from the JSON keep their values; trailing NULs (from zero padding) are ignored.</summary>
+        /// <summary>Fields missing from the JSON keep their values.</summary>
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
-            JsonConvert.PopulateObject(json.TrimEnd('\0'), objectToOverwrite);
+            JsonConvert.PopulateObject(json, objectToOverwrite);
         }
     }
 

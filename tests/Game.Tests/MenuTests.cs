@@ -35,6 +35,8 @@ public class MenuTests
             s.Click("MenuButton");
             Assert.Equal("More apps", Session.Text("MoreAppliText"));
             Assert.Contains("SmartBanner banner (Bottom) shown", s.Log);
+            // 960 pixels at 320 dpi are 480 dp, whose banner is 50 dp (100 pixels) tall.
+            Assert.Equal(104f, GameObject.Find("MenuOrigin").GetComponent<RectTransform>().anchoredPosition.y);
             s.Click("MenuBackButton");
             Assert.False(Active("MenuRoot"));
             Assert.True(s.Log.LastIndexOf("(Bottom) hidden") > s.Log.LastIndexOf("(Bottom) shown"));

@@ -33,6 +33,7 @@ public class SaveDataTests
             Assert.Equal(new byte[] { 1, 0, 1 }, loaded.stockBonus);
             string file = File.ReadAllText(Path.Combine(s.SaveDir, "PlayerPrefs.json"));
             Assert.DoesNotContain("paperLength", file);
+            Assert.Equal("{}", CryptAES.DefaultDecrypt(CryptAES.DefaultEncrypt("{}")));
         }
     }
 

@@ -142,8 +142,9 @@ public class StageRuleTests
         using (Session s = new Session())
         {
             ComeBack(s, 20, 19);
-            // 15 hours at a tenth of a metre a second times level 1's speed 0.4.
-            Assert.Equal("+2160m", Session.Text("ResumeSinglePaperText") ?? Session.Text("ResumeDoublePaperText"));
+            // The capped window ended 5 hours ago; the 14 hours of it since the last resume are
+            // paid at a tenth of a metre a second times level 1's speed 0.4.
+            Assert.Equal("+2016m", Session.Text("ResumeSinglePaperText") ?? Session.Text("ResumeDoublePaperText"));
         }
         using (Session s = new Session())
         {

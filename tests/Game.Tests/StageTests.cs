@@ -104,7 +104,7 @@ public class StageTests
     {
         using (Session s = new Session())
         {
-            UnityEngine.Random.InitState(4);
+            UnityEngine.Random.InitState(14);
             s.Prepare(u =>
             {
                 u.playerData.tutorial = -1;
@@ -115,9 +115,13 @@ public class StageTests
             });
             s.EnterStage();
             Assert.True(Session.PullUntil(() => Session.Save.playerData.bHightension, 300));
+            GameObject.Find("EffectPoint").transform.position = new Vector3(2f, 0.5f, 0f);
             Host.Run(3.5f);
             Assert.Contains(highTensionEffects, Active);
             Assert.True(s.Shows("audio SubBGM: bgmHighTension volume 1.00"));
+            // This draw gives the laser, whose fish appear beside the marker it follows.
+            Assert.True(Session.RunUntil(() => GameObject.Find("LaserFish(Clone)") != null, 3f));
+            Assert.InRange(GameObject.Find("LaserFish(Clone)").transform.position.x, 2.08f, 2.75f);
 
             Assert.True(Session.PullUntil(() => !Session.Save.playerData.bHightension, 300));
             Assert.Equal(1, Session.Save.playerData.hightensionCount);

@@ -140,6 +140,15 @@ public class TitleTests
             loaded.Load();
             Assert.Equal(4321ul, loaded.playerData.paperLength);
         }
+        using (Session s = new Session())
+        {
+            // One frame in, the save is loaded but the texts, and so the lottery, are not yet.
+            s.Start("title", Host.FrameLength);
+            Assert.Null(SystemCommon.GetInstance().lottery);
+            Host.Pause(true);
+            Assert.True(File.Exists(Path.Combine(s.SaveDir, "PlayerPrefs.json")));
+            Host.Quit();
+        }
     }
 
     [Fact]
