@@ -126,7 +126,7 @@ public class DevMenu : MonoBehaviour {
         // Only ids 1 to 10 are accepted, matching the ten skins FriendControl can show; a value
         // equal to the current cat does nothing, so the field is checked every frame without
         // rewriting data.
-        if (int.TryParse(catStr, out num) && num >= 1 && num <= 10 && ugd != null && num != ugd.playerData.myCatId )
+        if (int.TryParse(catStr, out num) && num >= 1 && num <= GameDef.CAT_TYPE_NUM && ugd != null && num != ugd.playerData.myCatId )
         {
             // The chosen cat is added as a friend before becoming the player's cat, so the
             // player's own cat is always in the friend list.
@@ -160,7 +160,7 @@ public class DevMenu : MonoBehaviour {
 
             ugdHelper.items.Clear();
             // Ids run 1 to 17; itemRankTable is indexed from 0, so id 1 reads entry 0.
-            for (int i = 1; i < 18; ++i)
+            for (int i = 1; i < (int)GameDef.ItemID.Last; ++i)
             {
                 UserGameData.ItemData item = new UserGameData.ItemData();
                 item.id = i;
@@ -211,7 +211,7 @@ public class DevMenu : MonoBehaviour {
             }
 
             ugdHelper.items.Clear();
-            for (int i = 1; i < 18; ++i)
+            for (int i = 1; i < (int)GameDef.ItemID.Last; ++i)
             {
                 UserGameData.ItemData item = new UserGameData.ItemData();
                 item.id = i;
@@ -249,7 +249,7 @@ public class DevMenu : MonoBehaviour {
             ugd.playerData.latestResumeDateBin = 0;
 
             ugdHelper.friends.Clear();
-            for (int i = 1; i <= 10; ++i)
+            for (int i = 1; i <= GameDef.CAT_TYPE_NUM; ++i)
             {
                 UserGameData.FriendData fd = new UserGameData.FriendData();
                 fd.id = i;
@@ -257,7 +257,7 @@ public class DevMenu : MonoBehaviour {
             }
 
             ugdHelper.items.Clear();
-            for (int i = 1; i < 18; ++i)
+            for (int i = 1; i < (int)GameDef.ItemID.Last; ++i)
             {
                 UserGameData.ItemData item = new UserGameData.ItemData();
                 item.id = i;

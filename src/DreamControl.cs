@@ -30,7 +30,7 @@ public class DreamControl : MonoBehaviour {
         int level = 0;
         // The level counts how many of the eight thresholds are met in order and stops at the
         // first one missed; a count below the first threshold gives level 0.
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < GameDef.ITEM_LEVEL_MAX; ++i)
         {
             if (count >= GameDef.itemLevelTable[rank - 1, i])
             {

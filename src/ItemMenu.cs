@@ -286,14 +286,14 @@ public class ItemMenu : MonoBehaviour
             // Each rank has eight ascending thresholds; itemLv counts those reached and next is
             // the following threshold, or 0 once all eight are reached.
             int next = GameDef.itemLevelTable[itemRank - 1, 0];
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < GameDef.ITEM_LEVEL_MAX; i++)
             {
                 // Example with thresholds 1, 3, 5…: owning 4 passes the first two, giving LV2 with
                 // next 5, shown as "LV2   4 / 5".
                 if (itemNum >= GameDef.itemLevelTable[itemRank - 1, i])
                 {
                     itemLv++;
-                    if (i < 7)
+                    if (i < GameDef.ITEM_LEVEL_MAX - 1)
                     {
                         next = GameDef.itemLevelTable[itemRank - 1, i + 1];
                     }

@@ -196,9 +196,9 @@ public class Lottery
 	// 抽選モード抽選
 	private void UpdateLotteryMode()
 	{
-		// Under one hour of total play time, which is presumably counted in seconds, the mode
-		// stays at 6 and the timer restarts without a draw.
-		if(refUgd.playerData.totalPlayTime < (long)3600 * 1)
+		// Under one hour (PREFERENTIOAL_DURATION seconds) of total play time, the mode stays at 6
+		// and the timer restarts without a draw.
+		if(refUgd.playerData.totalPlayTime < GameDef.PREFERENTIOAL_DURATION)
 		{
 			// 初回は必ず甘々モード
 			refUgd.playerData.lotteryMode = LOTTERY_MODE_NUM;

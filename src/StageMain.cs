@@ -1113,8 +1113,8 @@ public class StageMain : MonoBehaviour {
 		// Offline earnings use a tenth of the unpaid capped absence in seconds times the level's top
 		// speed. Example: 3 hours gives 10800 * 0.1 = 1080, so a speedMax of 2 adds 2160; the
 		// friend speed is then added on top to give lotLength.
-		int plusLength = (int)((offsetSec * 0.1f) * (double)plLvInfo.speedMax);
-		int lotLength = (int)((offsetSec * 0.1f) * (double)friendPaperSpeed + (double)plusLength);
+		int plusLength = (int)((offsetSec * GameDef.AUTO_WORKING_K) * (double)plLvInfo.speedMax);
+		int lotLength = (int)((offsetSec * GameDef.AUTO_WORKING_K) * (double)friendPaperSpeed + (double)plusLength);
 
 		refUgd.playerData.paperLength += (ulong)lotLength;
 
@@ -1129,7 +1129,7 @@ public class StageMain : MonoBehaviour {
 		int				autoGetItemNum = 0;
 		// Leaving items and the welcome-back popup both require at least 600 seconds of unpaid
 		// capped absence.
-		if (offsetSec >= 600.0) {
+		if (offsetSec >= GameDef.RESUME_INFO_DURATION_MIN) {
 			autoGetItemId = SystemCommon.GetInstance().lottery.GetLeavingItem(plusLength, out autoGetItemNum);
 			if (autoGetItemNum > 0) {
 				UserGameData.ItemData item = ugdh.AddItems(autoGetItemId, autoGetItemNum);
@@ -1147,7 +1147,7 @@ public class StageMain : MonoBehaviour {
 			}
 		}
 
-		if (offsetSec >= 600.0) {
+		if (offsetSec >= GameDef.RESUME_INFO_DURATION_MIN) {
 			//	おかえりポップアップ
 			this.autoPulledPaperLength = (int)lotLength;
 			this.autoGetItemId = autoGetItemId;
@@ -2506,7 +2506,7 @@ public class StageMain : MonoBehaviour {
 				// New players, with under an hour of play and at most two friends, are forced to
 				// the top of the roll so they always get a trip, and a friend when one is
 				// eligible.
-				if (refUgd.playerData.totalPlayTime < 1 * 60 * 60 &&
+				if (refUgd.playerData.totalPlayTime < GameDef.PREFERENTIOAL_DURATION &&
 					ugdh.friends.Count <= 2)
 				{
 					tripIndexRand = 1f;
@@ -2871,7 +2871,7 @@ public class StageMain : MonoBehaviour {
 		double offsetSec = wait.TotalSeconds;
 		// The ad present badge appears three hours after the last ad present, and only after at
 		// least one high tension has finished.
-		if (offsetSec >= 10800 && refUgd.playerData.hightensionCount > 0) {
+		if (offsetSec >= GameDef.AD_PRESENT_DURATION && refUgd.playerData.hightensionCount > 0) {
 			if (!adPresentBadgeImage.gameObject.activeSelf) {
 				adPresentBadgeImage.gameObject.SetActive(true);
 			}

@@ -319,8 +319,8 @@ public class UserGameDataHelper
 		}
 
 		itemData.count += num;
-		if ( itemData.count > 99999999 )
-			itemData.count = 99999999;
+		if ( itemData.count > GameDef.ITEM_COUNT_MAX )
+			itemData.count = GameDef.ITEM_COUNT_MAX;
 
 		items[itemData.id] = itemData;
 		return itemData;
@@ -332,7 +332,7 @@ public class UserGameDataHelper
 		int rank = GameDef.itemRankTable[(int)typeId - 1];
 		int reachedValue = 0;
 		int levelCount = 0;
-		for ( int lv = 0; lv < 8; lv++ )
+		for ( int lv = 0; lv < GameDef.ITEM_LEVEL_MAX; lv++ )
 		{
 			if ( num < GameDef.itemLevelTable[rank - 1, lv] )
 				break;
