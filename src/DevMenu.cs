@@ -122,22 +122,22 @@ public class DevMenu : MonoBehaviour {
         pos.x += pos.width + 10;
         catStr = GUI.TextField(pos, catStr, textStyle);
 
-        int num = 0;
+        int catId = 0;
         // Only ids 1 to 10 are accepted, matching the ten skins FriendControl can show; a value
         // equal to the current cat does nothing, so the field is checked every frame without
         // rewriting data.
-        if (int.TryParse(catStr, out num) && num >= 1 && num <= GameDef.CAT_TYPE_NUM && ugd != null && num != ugd.playerData.myCatId )
+        if (int.TryParse(catStr, out catId) && catId >= 1 && catId <= GameDef.CAT_TYPE_NUM && ugd != null && catId != ugd.playerData.myCatId )
         {
             // The chosen cat is added as a friend before becoming the player's cat, so the
             // player's own cat is always in the friend list.
-            if (ugdHelper.friends.ContainsKey(num) == false)
+            if (ugdHelper.friends.ContainsKey(catId) == false)
             {
                 UserGameData.FriendData fd = new UserGameData.FriendData();
-                fd.id = num;
+                fd.id = catId;
                 ugdHelper.friends.Add(fd.id, fd);
                 ugdHelper.Writeback(ugd);
             }
-            ugd.playerData.myCatId = num;
+            ugd.playerData.myCatId = catId;
         }
 
         pos.x = 16;

@@ -61,13 +61,13 @@ public class DreamControl : MonoBehaviour {
 
     public void AddFriend(GameDef.CatID catID)
     {
-        int num = catList.Count;
+        int slot = catList.Count;
 
         // キャラ追加
         catList.Add(catID);
 
         // The new cat takes the next free slot, which is the list count before adding.
-        friendControls[num].SetCat((int)catID);
+        friendControls[slot].SetCat((int)catID);
     }
 
     public void SetFriendsState(bool bExcite)

@@ -30,7 +30,7 @@ public class Lottery
 	
 	private const int FIRST_BONUS_GAMES = 8;
 
-	private const float SMALL_PRESET_PROBABILITY = 0.015f;
+	private const float SMALL_PRESENT_PROBABILITY = 0.015f;
 	
 	// ユーザデータ参照
 	private UserGameData refUgd;
@@ -616,7 +616,7 @@ public class Lottery
 				}
 			}
 		}
-		else if(UnityEngine.Random.Range(0.0f, 1.0f) < SMALL_PRESET_PROBABILITY)
+		else if(UnityEngine.Random.Range(0.0f, 1.0f) < SMALL_PRESENT_PROBABILITY)
 		{
 			// 低確率でプレゼントが排出される
 			

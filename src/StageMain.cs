@@ -1119,9 +1119,9 @@ public class StageMain : MonoBehaviour {
 		refUgd.playerData.paperLength += (ulong)lotLength;
 
 		LocalizeDictionary dic = SystemCommon.GetInstance().lclMng.GetLocalizeDictionary("achivement");
-		ulong newRank = SystemCommon.GetInstance().ugdHelper.CheckAchievementPaperLength(refUgd.playerData.paperLength);
-		if (newRank > 0) {
-			string text = "<color=yellow>" + string.Format(dic.GetText("paperLength"), newRank.ToString()) + "</color>";
+		ulong reachedLength = SystemCommon.GetInstance().ugdHelper.CheckAchievementPaperLength(refUgd.playerData.paperLength);
+		if (reachedLength > 0) {
+			string text = "<color=yellow>" + string.Format(dic.GetText("paperLength"), reachedLength.ToString()) + "</color>";
 			InfoTextEntry(text, INFOTEXT_IMPORTANT_DISP_DURATION);
 		}
 
@@ -1138,10 +1138,10 @@ public class StageMain : MonoBehaviour {
 				// Item IDs start at 1, so the name key table and the achievement table are indexed
 				// with id - 1.
 				string itemNameKey = GameDef.itemNameKey[(int)autoGetItemId - 1];
-				int rank = ugdh.CheckAchievementItem(itemAchievementTypeTable[item.id - 1], item.count);
-				if (rank > 0) {
+				int reachedCount = ugdh.CheckAchievementItem(itemAchievementTypeTable[item.id - 1], item.count);
+				if (reachedCount > 0) {
 					string text = "<color=yellow>" + string.Format(dic.GetText("itemNum"), 
-						itemNameDic.GetText(itemNameKey), rank.ToString()) + "</color>";
+						itemNameDic.GetText(itemNameKey), reachedCount.ToString()) + "</color>";
 					InfoTextEntry(text, INFOTEXT_IMPORTANT_DISP_DURATION);
 				}
 			}
@@ -1689,9 +1689,7 @@ public class StageMain : MonoBehaviour {
 
 			ResourceRequest resReq = Resources.LoadAsync<Sprite>(Trip.GetTripImagePath((GameDef.TripID)refUgd.playerData.tripId));
 			
-			// The move to the trip camera reuses MAIN_CAM_DIST_MIN, 2.5, as its duration in
-			// seconds.
-			duration = MAIN_CAM_DIST_MIN;
+			duration = 2.5f;
 			startTime = Time.time;
 			Vector3 camPosA = mainCamTarget.position;
 			LookAt lookat = mainCamera.GetComponent<LookAt>();
@@ -1963,7 +1961,7 @@ public class StageMain : MonoBehaviour {
 
 		// Five seconds without touching the pad counts as idle. Idle sets the auto-pull floor
 		// speed, shows the full-alpha hint, and stops the lottery from accumulating paper.
-		bool bTripOrManyTouch = ((Time.time - nikukyuTouchTime) >= 5f);
+		bool bTouchIdle = ((Time.time - nikukyuTouchTime) >= 5f);
 
 		if (nikukyuPhase != NikukyuPhase.Return) {
 		switch (nikukyuPhase) {
@@ -1994,7 +1992,7 @@ public class StageMain : MonoBehaviour {
 				float min = 0f;
 				// When idle and awake, speed drifts toward PULLDOWN_IDLE_SPEED_MAG from either
 				// side at the braking rate, so the paper keeps moving on its own.
-				if (bTripOrManyTouch && !bSleeping) {
+				if (bTouchIdle && !bSleeping) {
 					min = PULLDOWN_IDLE_SPEED_MAG;
 				}
 				if (pullDownSpeed >= min) {
@@ -2040,7 +2038,7 @@ public class StageMain : MonoBehaviour {
 		}
 		
 		if (!bSleeping) {
-			if (!bTripOrManyTouch) {
+			if (!bTouchIdle) {
 				if (nikukyuPhase != NikukyuPhase.Return) {
 					float anim1Pos = (pullDownPos / NIKUKYU_RETURN_POS);
 					float nikukyuY = Mathf.Lerp(NIKUKYU_ORG_Y, NIKUKYU_ORG_Y - NIKUKYU_SLIDE_LENGTH, anim1Pos);
@@ -2110,7 +2108,7 @@ public class StageMain : MonoBehaviour {
 
 		// Excite needs the rolling average to stay at or above 1.5 and no idle state for longer
 		// than EXCITE_ENABLE_DURATION.
-		if (bTripOrManyTouch || ave < 1.5f) {
+		if (bTouchIdle || ave < 1.5f) {
 			nonExciteTime = Time.time;
 		}
 		float duration = Time.time - nonExciteTime;
@@ -2200,14 +2198,14 @@ public class StageMain : MonoBehaviour {
 			refUgd.playerData.latestPullDateBin = System.DateTime.Now.ToBinary();
 			
 			LocalizeDictionary dic = SystemCommon.GetInstance().lclMng.GetLocalizeDictionary("achivement");
-			ulong newRank = SystemCommon.GetInstance().ugdHelper.CheckAchievementPaperLength(refUgd.playerData.paperLength);
-			if (newRank > 0) {
-				string text = "<color=yellow>" + string.Format(dic.GetText("paperLength"), newRank.ToString()) + "</color>";
+			ulong reachedLength = SystemCommon.GetInstance().ugdHelper.CheckAchievementPaperLength(refUgd.playerData.paperLength);
+			if (reachedLength > 0) {
+				string text = "<color=yellow>" + string.Format(dic.GetText("paperLength"), reachedLength.ToString()) + "</color>";
 				InfoTextEntry(text, INFOTEXT_IMPORTANT_DISP_DURATION);
 			}
 		}
 
-		if (!bTripOrManyTouch) {
+		if (!bTouchIdle) {
 			// The lottery only accumulates while the player is actively pulling, not during idle
 			// auto-pull.
 			lotteryPaperLength += realV * Time.deltaTime;
@@ -2229,9 +2227,9 @@ public class StageMain : MonoBehaviour {
 				// Every fourth slot (i = 3, 7, ...) is a separator. It is shown but consumes no
 				// digit.
 				if ((i+1) % 4 != 0) {
-					int num = (int)(length % 10);
-					lengthDigits[i].sprite = digits[num];
-					lengthDigitsShadow[i].sprite = digits[num];
+					int digit = (int)(length % 10);
+					lengthDigits[i].sprite = digits[digit];
+					lengthDigitsShadow[i].sprite = digits[digit];
 					length /= 10;
 					digitCount++;
 				}
@@ -2462,14 +2460,14 @@ public class StageMain : MonoBehaviour {
 		string text = "<color=white>" + itemNameDic.GetText(itemNameKey) + " +" + itemObj.num + "</color>";
 		InfoTextEntry(text, INFOTEXT_DISP_DURATION);
 
-		int rank = ugdh.CheckAchievementItem(itemAchievementTypeTable[itemData.id-1], itemData.count);
-		if (rank > 0) {
+		int reachedCount = ugdh.CheckAchievementItem(itemAchievementTypeTable[itemData.id-1], itemData.count);
+		if (reachedCount > 0) {
 			LocalizeDictionary dic = SystemCommon.GetInstance().lclMng.GetLocalizeDictionary("achivement");
 			string achiText;
-			if (rank == 1) {
+			if (reachedCount == 1) {
 				achiText = "<color=yellow>" + string.Format(dic.GetText("firstItem"), itemNameDic.GetText(itemNameKey)) + "</color>";
 			} else {
-				achiText = "<color=yellow>" + string.Format(dic.GetText("itemNum"), itemNameDic.GetText(itemNameKey), rank.ToString()) + "</color>";
+				achiText = "<color=yellow>" + string.Format(dic.GetText("itemNum"), itemNameDic.GetText(itemNameKey), reachedCount.ToString()) + "</color>";
 			}
 			InfoTextEntry(achiText, INFOTEXT_IMPORTANT_DISP_DURATION);
 		}
@@ -3191,24 +3189,24 @@ public class StageMain : MonoBehaviour {
     {
 		rewardAdControl.gameObject.SetActive(true);
 		// Audio state is saved so the same tracks can resume after the reward screen closes.
-		AudioClip bPrevMainBGM = curMainBGM;
-		bool bBPrevMainBGMFadeIn = bMainBGMFadeIn;
-		bool bBPrevSubBGMFadeIn = bSubBGMFadeIn;
+		AudioClip savedMainBGM = curMainBGM;
+		bool bSavedMainBGMFadeIn = bMainBGMFadeIn;
+		bool bSavedSubBGMFadeIn = bSubBGMFadeIn;
 		if (bMainBGMFadeIn) {
 			SoundMainFadeOut(0.5f);
 		}
 		if (bSubBGMFadeIn) {
 			SoundSubFadeOut(0.5f);
 		}
-		float duration7 = 1.5f;
-		float startTime7 = Time.time;
+		float duration = 1.5f;
+		float startTime = Time.time;
 		Image rootImage = rewardAdControl.GetComponent<Image>();
 		Color rootImageColorA = rootImage.color;
 		rootImageColorA.a = 0f;
 		Color rootImageColorB = rootImageColorA;
 		rootImageColorB.a = 1f;
-		while (Time.time - startTime7 < duration7) {
-			float rate = Mathf.Clamp01((Time.time - startTime7) / duration7);
+		while (Time.time - startTime < duration) {
+			float rate = Mathf.Clamp01((Time.time - startTime) / duration);
 			rootImage.color = Color.Lerp(rootImageColorA, rootImageColorB, rate);
 			yield return null;
 		}
@@ -3217,7 +3215,7 @@ public class StageMain : MonoBehaviour {
 		yield return new WaitForSeconds(1f);
 		rewardAdControl.TouchOn();
 		
-		bool bTouchBegan7 = false;
+		bool bTouchBegan = false;
 		while (true) {
 			// Input is ignored while the reward video is showing. Closing needs a full touch began
 			// then ended.
@@ -3225,15 +3223,15 @@ public class StageMain : MonoBehaviour {
 				if (UnityEngine.Input.touchCount > 0) {
 					UnityEngine.Touch touchInfo = UnityEngine.Input.GetTouch(0);
 					if (touchInfo.phase == UnityEngine.TouchPhase.Began) {
-						bTouchBegan7 = true;
-					} else if (bTouchBegan7 && touchInfo.phase == UnityEngine.TouchPhase.Ended) {
+						bTouchBegan = true;
+					} else if (bTouchBegan && touchInfo.phase == UnityEngine.TouchPhase.Ended) {
 						break;
 					}
 				}
 				if (UnityEngine.Application.isEditor) {
 					if (UnityEngine.Input.GetMouseButtonDown(0)) {
-						bTouchBegan7 = true;
-					} else if (bTouchBegan7 && UnityEngine.Input.GetMouseButtonUp(0)) {
+						bTouchBegan = true;
+					} else if (bTouchBegan && UnityEngine.Input.GetMouseButtonUp(0)) {
 						break;
 					}
 				}
@@ -3241,12 +3239,12 @@ public class StageMain : MonoBehaviour {
 			yield return null;
 		}
 		
-		if (bBPrevMainBGMFadeIn) {
-			SoundMainFadeIn(bPrevMainBGM, 0.5f);
+		if (bSavedMainBGMFadeIn) {
+			SoundMainFadeIn(savedMainBGM, 0.5f);
 		} else {
 			SoundMainFadeOut(1f);
 		}
-		if (bBPrevSubBGMFadeIn) {
+		if (bSavedSubBGMFadeIn) {
 			SoundSubFadeIn(hightensionBGM, 0.5f);
 		}
 		
@@ -3262,8 +3260,8 @@ public class StageMain : MonoBehaviour {
 		// The game is frozen with timeScale 0. The waits and the fade use realtime or unscaled
 		// time so they still advance.
 		Time.timeScale = 0f;
-		bool bBMainBGMFadeIn = bMainBGMFadeIn;
-		bool bBSubBGMFadeIn = bSubBGMFadeIn;
+		bool bSavedMainBGMFadeIn = bMainBGMFadeIn;
+		bool bSavedSubBGMFadeIn = bSubBGMFadeIn;
 		if (bMainBGMFadeIn) {
 			SoundMainFadeOut(0.5f);
 		}
@@ -3302,10 +3300,10 @@ public class StageMain : MonoBehaviour {
 			yield return null;
 		}
 		
-		if (bBMainBGMFadeIn) {
+		if (bSavedMainBGMFadeIn) {
 			SoundMainFadeIn(curMainBGM, 0.5f);
 		}
-		if (bBSubBGMFadeIn) {
+		if (bSavedSubBGMFadeIn) {
 			SoundSubFadeIn(hightensionBGM, 0.5f);
 		}
 		
