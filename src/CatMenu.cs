@@ -104,7 +104,7 @@ public class CatMenu : MonoBehaviour {
 				itmObj = itemList[i];
 			}else {
 				itmObj = new ItemObj();
-				itmObj.btn = (GameObject.Instantiate(itemPrefab) as GameObject).GetComponent<Button>();
+				itmObj.btn = GameObject.Instantiate(itemPrefab).GetComponent<Button>();
 				itmObj.btn.transform.SetParent(curPageGo.transform);
 				int px = pgitm%4;
 				int py = pgitm/4;

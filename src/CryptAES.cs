@@ -25,9 +25,6 @@ public class CryptAES {
 		//RijndaelManagedオブジェクトを作成
 		RijndaelManaged rijndael = new RijndaelManaged();
 
-		//暗号化文字列を変数にセット
-		string encriptString = prm_text_to_encrypt;
-
 		//Rijndaelオブジェクトのプロパティをセットする
 		rijndael.Padding = PaddingMode.Zeros;
 		rijndael.Mode = CipherMode.CBC;
@@ -45,7 +42,7 @@ public class CryptAES {
 		CryptoStream ccStream = new CryptoStream(mStream, encryptor, CryptoStreamMode.Write);
 		
 		// 暗号化する文字列をバイト型配列に変換する
-		src = Encoding.UTF8.GetBytes(encriptString);
+		src = Encoding.UTF8.GetBytes(prm_text_to_encrypt);
 		
 		// バイト型配列を暗号化する
 		ccStream.Write(src, 0, src.Length);
@@ -63,9 +60,6 @@ public class CryptAES {
 		//RijndaelManagedオブジェクトを作成
 		RijndaelManaged rijndael = new RijndaelManaged();
 
-		//複合化文字列を変数にセットする
-		string decriptString = prm_text_to_decrypt;
-
 		//Rijndaelオブジェクトのプロパティをセットする
 		rijndael.Padding = PaddingMode.Zeros;
 		rijndael.Mode = CipherMode.CBC;
@@ -80,7 +74,7 @@ public class CryptAES {
 		// 文字列をバイト型配列に変換する
 		ICryptoTransform decryptor = rijndael.CreateDecryptor(key, iv);
 
-		byte[] dec = System.Convert.FromBase64String(decriptString);
+		byte[] dec = System.Convert.FromBase64String(prm_text_to_decrypt);
 
 		byte[] fromEncrypt = new byte[dec.Length];
 		//バイト型配列を複合化する

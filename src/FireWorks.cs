@@ -91,9 +91,9 @@ public class FireWorks : MonoBehaviour
             else
             {
                 obj = new HanabiObj();
-                obj.fireGo = GameObject.Instantiate(hanabiFirePrefab) as GameObject;
+                obj.fireGo = GameObject.Instantiate(hanabiFirePrefab);
                 obj.fireGo.GetComponent<Billboard>().cameraGo = cameraGo;
-                obj.bombGo = GameObject.Instantiate(hanabiBombPrefab) as GameObject;
+                obj.bombGo = GameObject.Instantiate(hanabiBombPrefab);
                 obj.bombGo.GetComponent<Billboard>().cameraGo = cameraGo;
             }
             obj.fireGo.SetActive(true);

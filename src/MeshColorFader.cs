@@ -19,8 +19,8 @@ public class MeshColorFader : MonoBehaviour {
 		
 		// Each renderer uses its own copies of both materials, so changing the colour leaves the
 		// shared assets unchanged.
-		instanceNormalMat = GameObject.Instantiate(normalMat) as Material;
-		instanceFadeMat = GameObject.Instantiate(fadeMat) as Material;
+		instanceNormalMat = GameObject.Instantiate(normalMat);
+		instanceFadeMat = GameObject.Instantiate(fadeMat);
 
 		re.material = instanceNormalMat;
 		curMat = instanceNormalMat;

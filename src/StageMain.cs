@@ -677,8 +677,8 @@ public class StageMain : MonoBehaviour {
 		mainCatControl.SetCat(refUgd.playerData.myCatId);
 		for (int i = (int)GameDef.ItemID.Fukuro; i < (int)GameDef.ItemID.Last; i++) {
 			int count = 0;
-			if (ugdh.items.ContainsKey((int)i)) {
-				count = ugdh.items[(int)i].count;
+			if (ugdh.items.ContainsKey(i)) {
+				count = ugdh.items[i].count;
 			}
 			dreamControl.SetItemCount((GameDef.ItemID)i, count);
 		}
@@ -1149,7 +1149,7 @@ public class StageMain : MonoBehaviour {
 
 		if (offsetSec >= GameDef.RESUME_INFO_DURATION_MIN) {
 			//	おかえりポップアップ
-			this.autoPulledPaperLength = (int)lotLength;
+			this.autoPulledPaperLength = lotLength;
 			this.autoGetItemId = autoGetItemId;
 			this.autoGetItemNum = autoGetItemNum;
 			this.bResumePopupTrigger = true;
@@ -1218,7 +1218,7 @@ public class StageMain : MonoBehaviour {
 			if (menuRootGo.activeInHierarchy) {
 				bMainCameraMoving = false;
 			} else {
-				switch ((MyTouch.Phase)touch.phase) {
+				switch (touch.phase) {
 				case MyTouch.Phase.Began:
 					{
 						Vector2 screenPos = uiCamera.ScreenToWorldPoint(touch.position);
@@ -1969,7 +1969,7 @@ public class StageMain : MonoBehaviour {
 		case NikukyuPhase.Ended:
 			// Coasting after release uses constant braking: distance = dt * (v - 0.5 * brake *
 			// dt), clamped at 0 so the pad never moves backward.
-			float curPos = (pullDownPos + Mathf.Max(Time.deltaTime * (pullDownSpeed - 0.5f * PULLDOWN_BRAKE * Time.deltaTime), 0f));;
+			float curPos = (pullDownPos + Mathf.Max(Time.deltaTime * (pullDownSpeed - 0.5f * PULLDOWN_BRAKE * Time.deltaTime), 0f));
 			if (curPos >= NIKUKYU_RETURN_POS) {
 				// Solves pos + v*t - 0.5*brake*t^2 = NIKUKYU_RETURN_POS for t, the moment within
 				// this frame when the pad crossed the return point. The rest of the frame is then
@@ -2078,7 +2078,7 @@ public class StageMain : MonoBehaviour {
 		if (Time.time - pulldownAveSpeedStartTime >= PULLDOWN_AVE_SAMP_DURATION) {
 			// If no frames were counted in the window, the average is 0. The result then goes into
 			// the five-entry rolling list.
-			float aveSpeed = (pulldownAveCount > 0 ? pulldownAveSpeed / (float)pulldownAveCount : 0f);
+			float aveSpeed = (pulldownAveCount > 0 ? pulldownAveSpeed / pulldownAveCount : 0f);
 			// The rolling list keeps the last five one-second averages, which is about five
 			// seconds of history for the excite check.
 			if (pulldownAveList.Count >= 5) {
@@ -2103,7 +2103,7 @@ public class StageMain : MonoBehaviour {
 			ave += pulldownAveList[i];
 		}
 		if (pulldownAveList.Count > 0) {
-			ave /= (float)pulldownAveList.Count;
+			ave /= pulldownAveList.Count;
 		}
 
 		// Excite needs the rolling average to stay at or above 1.5 and no idle state for longer

@@ -128,7 +128,7 @@ public class SystemCommon : MonoBehaviour {
 
     public static void CameraSetting(Camera cam) {
 
-        cam.orthographicSize = (int)(gameScreenHeight / 2);
+        cam.orthographicSize = gameScreenHeight / 2;
         // Centres the viewport: x is half the unused width as a fraction, e.g.
         // (1200-1080)/(2*1200) = 0.05.
         float x = ((float)Screen.width - (float)screenWidth) / (Screen.width * 2);

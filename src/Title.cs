@@ -50,7 +50,7 @@ public class Title : MonoBehaviour {
         // SystemCommonがまだ読み込まれてなければ読み込む
         // データ読み込み直前の状態を作りたいのでstart時に
         if (SystemCommon.GetInstance() == null) {
-            GameObject go = (GameObject)Instantiate(commonPrefab);
+            GameObject go = Instantiate(commonPrefab);
             DontDestroyOnLoad(go);
         }
 
@@ -213,11 +213,7 @@ public class Title : MonoBehaviour {
     /// アプリケーションのURLを取得
     /// </summary>
     string GetStoreUrl() {
-        string url = string.Empty;
-
-        url = GameDef.STORE_URL;
-
-        return url;
+        return GameDef.STORE_URL;
     }
 
     /// <summary>

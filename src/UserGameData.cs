@@ -48,10 +48,7 @@ public class UserGameData
 		public int hightensionCount = 0;
 		public int tutorial = 0;
 		public long latestAdPresentDateBin;
-		/// <summary>
-		/// (long)0.0f is simply 0.
-		/// </summary>
-		public long totalPlayTime = (long)0.0f;
+		public long totalPlayTime = 0;
 	}
 	public PlayerData playerData;
 
