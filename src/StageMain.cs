@@ -2771,8 +2771,7 @@ public class StageMain : MonoBehaviour {
 		if (lotInfo.itemId != GameDef.ItemID.None) {
 			int mag = 1;
 			if (lotInfo.presentId != GameDef.PresentID.None) {
-				// presentItemMag is indexed by the raw presentId, so index 0 is unused by
-				// presents.
+				// presentItemMag is indexed by the raw presentId, so index 0 is a NonBox present.
 				mag = presentItemMag[(int)lotInfo.presentId];
 			}
 			ItemImageObjEntry(lotInfo, unit * mag);
